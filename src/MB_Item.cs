@@ -171,7 +171,7 @@ public class MB_Item : MonoBehaviour {
 	/// end applies the flag and shows or hides both jail images, and anim plays the overlay
 	/// animation; each can happen without the other.
 	/// </summary>
-	public void			SetJailed(bool val, bool end, bool anim) {
+	public void			SetJailed(bool val, bool end = true, bool anim = true) {
 		if (m_jail == null)
 			m_jail = transform.FindChild("Jail").gameObject;
 

@@ -178,7 +178,7 @@ public class MB_PersistentData : MonoBehaviour
 	{
 	}
 
-	public void PlaySound(MB_SoundType type, bool fx)
+	public void PlaySound(MB_SoundType type, bool fx = true)
 	{
 		// fx chooses which flag applies: false checks m_sound, true checks m_soundFx. For example,
 		// with m_sound true, m_soundFx false and fx true, nothing plays. The null checks cover
@@ -240,7 +240,7 @@ public class MB_PersistentData : MonoBehaviour
 		}
 	}
 
-	public void SavePrefs(bool reset)
+	public void SavePrefs(bool reset = false)
 	{
 		// With reset true, every key except Language gets its default: name "Player", mode 0,
 		// score 0, all toggles on. The in-memory fields are left unchanged, so LoadPrefs must run
