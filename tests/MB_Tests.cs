@@ -104,9 +104,8 @@ public static class MB_Tests
 	}
 
 	// The screen pixel of a cell of the board
-	public static string Cell( MB_Game game, int index )
+	public static Vector2 Cell( MB_Game game, int index )
 	{
-		Vector3 position = game.GetGrid()[ index ].m_position;
-		return ( position.x + Screen.width / 2 ) + " " + ( position.y + Screen.height / 2 );
+		return game.GetGrid()[ index ].m_position + new Vector3( Screen.width / 2, Screen.height / 2, 0 );
 	}
 }
