@@ -30,6 +30,7 @@ public static class MB_Levels
 	{
 		GameObject persistent = Add( "PersistentData", null, typeof( MB_PersistentData ), typeof( MB_Fade ), typeof( AudioSource ), typeof( MB_FPSCounter ) );
 		persistent.GetComponent< MB_Fade >().m_fadeBackground = new Texture2D( 1, 1 );
+		persistent.GetComponent< MB_PersistentData >().m_leaderBoardName = "HighScores";
 		foreach ( string sound in new string[] { "Button_01", "Button_02", "Button_03", "Button_04", "Game_01", "Game_02", "Game_03", "Game_04", "Game_05", "Game_06", "Game_07" } )
 		{
 			Add( "Sound_" + sound, persistent.transform, typeof( AudioSource ) );

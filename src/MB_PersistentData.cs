@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Advertisements;
+using UnityEngine.SocialPlatforms;
 
 public class MB_PersistentData : MonoBehaviour
 {
@@ -166,16 +167,34 @@ public class MB_PersistentData : MonoBehaviour
 	// Récuperer les derniers scores
 	public void LeaderBoard_Get()
 	{
+		Social.localUser.Authenticate(success =>
+		{
+			if (success)
+			{
+				Social.LoadScores(m_leaderBoardName, scores =>
+				{
+					foreach (IScore score in scores)
+					{
+						if (score.userID == Social.localUser.id && score.value > m_player.m_score)
+						{
+							m_player.m_score = (int)score.value;
+						}
+					}
+				});
+			}
+		});
 	}
 	
 	// Envoyer à leaderBoard
 	public void LeaderBoard_Send(int score)
 	{
+		Social.ReportScore(score, m_leaderBoardName, success => {});
 	}
 
 	// Afficher le leaderBoard
 	public void LeaderBoard_Show()
 	{
+		Social.ShowLeaderboardUI();
 	}
 
 	public void PlaySound(MB_SoundType type, bool fx = true)

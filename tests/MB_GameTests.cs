@@ -157,11 +157,7 @@ public class MB_GameTests
 	public void Numbers_ThatMakeTheTargetAreClearedAndScored()
 	{
 		MB_Game game = MB_Tests.Play();
-		game.ResetOperation( 0 );
-		game.ResetResult();
-		int target = Target();
-		MB_Tests.Place( game, 0, MB_ItemType.MB_ItemTypeNumber, Math.Min( 9, target - 1 ) );
-		MB_Tests.Place( game, 1, MB_ItemType.MB_ItemTypeNumber, target - Math.Min( 9, target - 1 ) );
+		MB_Tests.PlacePair( game, 0 );
 		MB_Tests.Settle( game );
 		Assert.Equal( "1", Text( "Score" ) );
 		Assert.Equal( "Blank Blank", Names( game, 0, 1 ) );
@@ -169,7 +165,7 @@ public class MB_GameTests
 		game = MB_Tests.Play();
 		game.ResetOperation( 1 );
 		game.ResetResult();
-		target = Target();
+		int target = Target();
 		int first = target >= 0 ? target + 1 : 1;
 		foreach ( int index in new int[] { 0, 10 } )
 		{
@@ -257,10 +253,7 @@ public class MB_GameTests
 		{
 			MB_Game game = MB_Tests.Play();
 			MB_PersistentData.m_instance.m_player.m_score = best;
-			game.ResetOperation( 0 );
-			game.ResetResult();
-			MB_Tests.Place( game, 0, MB_ItemType.MB_ItemTypeNumber, Math.Min( 9, Target() - 1 ) );
-			MB_Tests.Place( game, 1, MB_ItemType.MB_ItemTypeNumber, Target() - Math.Min( 9, Target() - 1 ) );
+			MB_Tests.PlacePair( game, 0 );
 			MB_Tests.Settle( game );
 			Assert.Equal( MB_Game.MB_GameState.MB_GameStateEnd, game.GetState() );
 			Run( "wait 1" );

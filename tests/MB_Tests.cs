@@ -20,12 +20,13 @@ public static class MB_Tests
 		Engine.Start( "Test" );
 	}
 
-	// The game's first level, with no saved settings
+	// The game's first level, with no saved settings and a leaderboard of its own
 	public static void Start()
 	{
 		File.Delete( "PlayerPrefs.json" );
 		MB_Levels.Register();
 		Engine.Start( MB_Levels.m_firstLevel );
+		MB_PersistentData.m_instance.m_leaderBoardName = Guid.NewGuid().ToString();
 	}
 
 	public static void Near( Rect expected, Rect actual )
@@ -81,10 +82,10 @@ public static class MB_Tests
 		return game;
 	}
 
-	// Until the game waits for a touch or has ended
+	// Until the game waits for a touch or has ended the game
 	public static void Settle( MB_Game game )
 	{
-		Until( () => ( game.GetState() == MB_Game.MB_GameState.MB_GameStateWait && game.GetStateSub() == MB_Game.MB_GameStateSub.MB_GameStateSub_Init ) || game.GetState() == MB_Game.MB_GameState.MB_GameStateEnd );
+		Until( () => ( game.GetState() == MB_Game.MB_GameState.MB_GameStateWait && game.GetStateSub() == MB_Game.MB_GameStateSub.MB_GameStateSub_Init ) || game.GetStateSub() == MB_Game.MB_GameStateSub.MB_GameStateSub_Loop && game.GetState() == MB_Game.MB_GameState.MB_GameStateEnd );
 	}
 
 	public static MB_Item[] Items( MB_Game game )
@@ -101,6 +102,16 @@ public static class MB_Tests
 		UnityEngine.Object.Destroy( Items( game )[ index ].gameObject );
 		Items( game )[ index ] = item;
 		return item;
+	}
+
+	// Two numbers, at the index and the next, that make the target by +
+	public static void PlacePair( MB_Game game, int index )
+	{
+		game.ResetOperation( 0 );
+		game.ResetResult();
+		int target = int.Parse( GameObject.Find( "Operation" ).GetComponent< UnityEngine.UI.Text >().text.Split( '=' )[ 1 ] );
+		Place( game, index, MB_ItemType.MB_ItemTypeNumber, Math.Min( 9, target - 1 ) );
+		Place( game, index + 1, MB_ItemType.MB_ItemTypeNumber, target - Math.Min( 9, target - 1 ) );
 	}
 
 	// The screen pixel of a cell of the board
