@@ -72,7 +72,7 @@ public class MB_ComponentTests
 			Matrix4x4 m = GUI.m_draws[ i ].matrix;
 			Assert.Equal( pivots[ i ].x, Transform( m, pivots[ i ], 0 ), 3 );
 			Assert.Equal( pivots[ i ].y, Transform( m, pivots[ i ], 1 ), 3 );
-			Vector2 right = pivots[ i ] + new Vector2( 10, 0 );
+			Vector2 right = new Vector2( pivots[ i ].x + 10, pivots[ i ].y );
 			Assert.Equal( pivots[ i ].x, Transform( m, right, 0 ), 3 );
 			Assert.Equal( pivots[ i ].y + 10, Transform( m, right, 1 ), 3 );
 			Assert.Equal( 1.0f, GUI.matrix.m00, 3 );
@@ -164,9 +164,9 @@ public class MB_ComponentTests
 	public void TouchPhase_TellsWhichObjectIsTouched()
 	{
 		MB_TouchPhase touch = TouchLevel();
-		GameObject target = new GameObject( "Game" );
+		GameObject target = new GameObject( "Game", typeof( Collider2D ) );
 		target.transform.position = new Vector3( 100, 100, 0 );
-		target.AddComponent< Collider2D >().size = new Vector2( 40, 40 );
+		target.GetComponent< Collider2D >().size = new Vector2( 40, 40 );
 		Touch press = new Touch();
 		press.position = new Vector2( 360 + 110, 640 + 90 );
 		Engine.SetInput( new[] { press } );

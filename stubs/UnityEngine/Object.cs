@@ -129,8 +129,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return (Transform)m_components[ 0 ]; } }
-		public GameObject gameObject { get { return this; } }
-		public bool activeSelf { get { return m_activeSelf; } }
 		public bool activeInHierarchy { get { return m_activeSelf && ( transform.parent == null || transform.parent.gameObject.activeInHierarchy ); } }
 
 		public void SetActive( bool value )
@@ -145,10 +143,6 @@ namespace UnityEngine
 			m_components.Add( component );
 			Engine.Awake( component as MonoBehaviour );
 			return component;
-		}
-		public T AddComponent< T >() where T : Component
-		{
-			return (T)AddComponent( typeof( T ) );
 		}
 
 		public Component GetComponent( Type type )
@@ -179,10 +173,6 @@ namespace UnityEngine
 			set { gameObject.name = value; }
 		}
 
-		public Component GetComponent( Type type )
-		{
-			return gameObject.GetComponent( type );
-		}
 		public T GetComponent< T >()
 		{
 			return gameObject.GetComponent< T >();
