@@ -43,6 +43,7 @@ public class MB_Fade : MonoBehaviour
 			m_fadeEnabled = enable;
 			m_fadeTimer = timerStart;
 			m_fadeTimerMax = timerMax;
+			m_fadeAlpha = 0.0f;
 			m_fadeWayHalfWay = false;
 
 			switch ( m_type )

@@ -1379,6 +1379,11 @@ public partial class MB_Game : MonoBehaviour
     {
         bool _valid = false;
 
+        if (m_items[m_touchIndex].GetJailed())
+        {
+            return;
+        }
+
         switch (m_items[m_touchIndex].m_type)
         {
             case MB_ItemType.MB_ItemTypeRecheck:
@@ -1671,6 +1676,10 @@ public partial class MB_Game : MonoBehaviour
             {
                 m_touchPhase.m_cliked = false;
                 Items_CheckClick();
+            }
+            else if (m_touchPhase.m_way == MB_TouchPhase.MB_TouchPhaseWay.MB_TouchPhaseWay_None)
+            {
+                SetStateSub(MB_GameStateSub.MB_GameStateSub_Init);
             }
         }
         else if (m_stateSub == MB_GameStateSub.MB_GameStateSub_Loop_A)

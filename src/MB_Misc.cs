@@ -58,7 +58,7 @@ public class MB_Misc
 		Color backupColor = style.normal.textColor;
 		TextAnchor backupAnchor = style.alignment;
 		Matrix4x4 backupMatrix = GUI.matrix;
-		GUI.matrix = GUI.matrix * Matrix4x4.TRS( Vector3.one, Quaternion.identity, scale );
+		GUI.matrix = GUI.matrix * Matrix4x4.TRS( Vector3.zero, Quaternion.identity, scale );
 
 		// Change alignment
 		style.alignment = anchor;
@@ -95,7 +95,7 @@ public class MB_Misc
 		
 		// Init
 		point.x = position.x - decal.x;
-		point.y = position.y;
+		point.y = position.y - decal.y;
 		
 		// Adapt to screen ratio
 		result.x = point.x;

@@ -134,7 +134,7 @@ public class MB_PersistentData : MonoBehaviour
 	{
 		if (m_instance.GetFade() != null)
 		{
-			m_instance.GetFade().SetState(MB_Fade.MB_FadeType.MB_FadeColor, true, color, timerMax, timerStart);
+			m_instance.GetFade().SetState(type, enable, color, timerMax, timerStart);
 		}
 	}
     

@@ -87,11 +87,12 @@ public class MB_TouchPhase : MonoBehaviour
 				m_cliked = false;
 			}
 			break;
+		case TouchPhase.Stationary :
 		case TouchPhase.Moved :
 			{
 				// The offset is measured from the start point, not from the previous frame.
 				m_direction = position - m_startTouch;
-				// Time accumulates only on frames reported as Moved.
+				// Time accumulates on Moved and Stationary frames, so a finger held still counts too.
 				m_touchTime += Time.deltaTime;
 				// The axis locks once the squared length reaches 2500, which is 50 units. For
 				// example, a move of (40, 35) gives 1600 + 1225 = 2825, and since |40| >= |35| the

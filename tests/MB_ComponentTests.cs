@@ -65,9 +65,10 @@ public class MB_ComponentTests
 		GUI.m_draws.Clear();
 		MB_Misc.DrawTextRotation( new Rect( 100, 200, 50, 50 ), new Rect( 10, 0, 0, 0 ), 90, "Turn", new GUIStyle() );
 		MB_Misc.DrawTextureRotation( new Rect( 100, 200, 50, 50 ), new Rect( 0, 0, 0, 0 ), 90, new Texture2D( 1, 1 ) );
+		MB_Misc.DrawTextRotation( new Rect( 100, 200, 50, 50 ), new Rect( 10, 20, 0, 0 ), 90, "Turn", new GUIStyle() );
 
-		Vector2[] pivots = { new Vector2( 90, 200 ), new Vector2( 125, 225 ) };
-		for ( int i = 0; i < 2; ++i )
+		Vector2[] pivots = { new Vector2( 90, 200 ), new Vector2( 125, 225 ), new Vector2( 90, 180 ) };
+		for ( int i = 0; i < 3; ++i )
 		{
 			Matrix4x4 m = GUI.m_draws[ i ].matrix;
 			Assert.Equal( pivots[ i ].x, Transform( m, pivots[ i ], 0 ), 3 );
@@ -80,10 +81,11 @@ public class MB_ComponentTests
 			Assert.Equal( 0.0f, GUI.matrix.m03, 3 );
 		}
 		MB_Tests.Near( new Rect( 100, 200, 50, 50 ), GUI.m_draws[ 1 ].rect );
+		MB_Tests.Near( new Rect( 90, 180, 50, 50 ), GUI.m_draws[ 2 ].rect );
 	}
 
 	[Fact]
-	public void Fade_ClimbsThenFallsAndSwitchesItselfOff()
+	public void Fade_ClimbsThenFallsAndSwitchesItselfOff_OrClearsWhenSwitchedOff()
 	{
 		MB_Fade fade = null;
 		MB_Tests.Load( () => fade = new GameObject( "Fade", typeof( MB_Fade ) ).GetComponent< MB_Fade >() );
@@ -105,6 +107,12 @@ public class MB_ComponentTests
 		Assert.Equal( 1.0f, top, 2 );
 		Assert.Equal( 1, halfWays );
 		Assert.False( fade.GetState() );
+		Assert.Empty( GUI.m_draws );
+
+		fade.SetState( MB_Fade.MB_FadeType.MB_FadeColor, true, new Color( 1, 0, 0 ), 0.5f );
+		Engine.Step( 10 );
+		fade.SetState( MB_Fade.MB_FadeType.MB_FadeColor, false, new Color( 1, 0, 0 ), 0.5f );
+		Engine.Step();
 		Assert.Empty( GUI.m_draws );
 	}
 

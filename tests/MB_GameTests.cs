@@ -137,6 +137,8 @@ public class MB_GameTests
 		MB_Tests.Place( game, 19, MB_ItemType.MB_ItemTypeNumber, 2 );
 		MB_Tests.Settle( game );
 
+		Tap( game, 19 );
+		Run( "wait 0.1" );
 		Swipe( game, 0, 120, 0 );
 		Assert.Equal( "Blank Number_1", Names( game, 0, 1 ) );
 		Swipe( game, 1, -240, 0 );

@@ -198,6 +198,7 @@ namespace UnityEngine
 	{
 		Began,
 		Moved,
+		Stationary,
 		Ended,
 	}
 
