@@ -32,9 +32,9 @@ public class MB_FPSCounter : MonoBehaviour
 		++m_FPSframes;
 		if ( currentTime > m_FPSlastInterval + m_FPSupdateInterval )
 		{
-			m_FPS = m_FPSframes / (float)(currentTime - m_FPSlastInterval);
+			m_FPS = m_FPSframes / (currentTime - m_FPSlastInterval);
 			m_FPSframes = 0;
-			m_FPSlastInterval = (float)currentTime;
+			m_FPSlastInterval = currentTime;
 		}
 	}
 

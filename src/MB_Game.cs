@@ -289,7 +289,7 @@ public partial class MB_Game : MonoBehaviour
             case MB_ItemType.MB_ItemTypeOperation: typeSub = Random.Range(0, 2); break;
         }
            
-        MB_Item item = Items_Load(type, typeSub).GetComponent<MB_Item>();
+        MB_Item item = Items_Load(type, typeSub);
 
         item.transform.position = position;
 
@@ -336,7 +336,6 @@ public partial class MB_Game : MonoBehaviour
 
         for (i = 0; i < array.Length; i++)
         {
-            array[i] = array[i];
             array[i].m_nb = 0;
 
             if (array[i].m_max == 0)
@@ -360,7 +359,7 @@ public partial class MB_Game : MonoBehaviour
                 {
                     array[type].m_nb++;
 
-                    if (((float)array[type].m_nb / (float)m_items.Length) >= array[type].m_max / 100f)
+                    if (((float)array[type].m_nb / m_items.Length) >= array[type].m_max / 100f)
                     {
                         array[type].m_enable = false;
                         disabledChoice += array[type].m_choice;
@@ -539,7 +538,7 @@ public partial class MB_Game : MonoBehaviour
         }
 
         m_operationText.text = ". " +
-        (((int)m_operation == 0) ? "+" : "-") +
+        ((m_operation == MB_GameOperation.MB_GameOperationPlus) ? "+" : "-") +
         " .  =  " + m_result;
     }
 
@@ -908,7 +907,7 @@ public partial class MB_Game : MonoBehaviour
                 m_items[index].SetAction(MB_ItemAction.MB_ItemActionBombExplodes);
                 if (m_items[index].m_type == MB_ItemType.MB_ItemTypeBomb)
                 {
-                    Items_BombExplodesRecursive((_indexCheck));
+                    Items_BombExplodesRecursive(_indexCheck);
                 }
             }
         }
@@ -921,7 +920,7 @@ public partial class MB_Game : MonoBehaviour
                 m_items[index].SetAction(MB_ItemAction.MB_ItemActionBombExplodes);
                 if (m_items[index].m_type == MB_ItemType.MB_ItemTypeBomb)
                 {
-                    Items_BombExplodesRecursive((_indexCheck));
+                    Items_BombExplodesRecursive(_indexCheck);
                 }
             }
         }
@@ -934,7 +933,7 @@ public partial class MB_Game : MonoBehaviour
                 m_items[index].SetAction(MB_ItemAction.MB_ItemActionBombExplodes);
                 if (m_items[index].m_type == MB_ItemType.MB_ItemTypeBomb)
                 {
-                    Items_BombExplodesRecursive((_indexCheck));
+                    Items_BombExplodesRecursive(_indexCheck);
                 }
             }
         }
@@ -947,7 +946,7 @@ public partial class MB_Game : MonoBehaviour
                 m_items[index].SetAction(MB_ItemAction.MB_ItemActionBombExplodes);
                 if (m_items[index].m_type == MB_ItemType.MB_ItemTypeBomb)
                 {
-                    Items_BombExplodesRecursive((_indexCheck));
+                    Items_BombExplodesRecursive(_indexCheck);
                 }
             }
         }
@@ -1073,7 +1072,7 @@ public partial class MB_Game : MonoBehaviour
                  (_item2.m_type == MB_ItemType.MB_ItemTypeBomb &&
                  (_item1.m_type == MB_ItemType.MB_ItemTypeFlame || _item1.m_type == MB_ItemType.MB_ItemTypeScissors))))
         {
-            return Items_CheckPair_BombFlameScissors(index1, index2); ;
+            return Items_CheckPair_BombFlameScissors(index1, index2);
         }
 
         return false;
@@ -1806,8 +1805,8 @@ public partial class MB_Game : MonoBehaviour
 
     public void PauseGameOverUpdate()
     {
-        PauseGameOverUpdate(m_pauseBoard, m_pause && (int)m_state < (int)MB_GameState.MB_GameStateEnd, ((int)m_state >= (int)MB_GameState.MB_GameStateEnd));
-        PauseGameOverUpdate(m_gameOverBoard, ((int)m_state >= (int)MB_GameState.MB_GameStateEnd && (int)m_state < (int)MB_GameState.MB_GameStateExit), ((int)m_state < (int)MB_GameState.MB_GameStateEnd));
+        PauseGameOverUpdate(m_pauseBoard, m_pause && m_state < MB_GameState.MB_GameStateEnd, (m_state >= MB_GameState.MB_GameStateEnd));
+        PauseGameOverUpdate(m_gameOverBoard, (m_state >= MB_GameState.MB_GameStateEnd && m_state < MB_GameState.MB_GameStateExit), (m_state < MB_GameState.MB_GameStateEnd));
     }
 
     public void Update()
