@@ -751,83 +751,83 @@ public partial class MB_Game : MonoBehaviour
     public void MoveItems_Touch(int index, MB_TouchPhase.MB_TouchPhaseWay phase, Vector2 dir)
     {
         Vector3 _deltaPosition = new Vector3(dir.x, dir.y, 0);
-        float _alpha = -20.0f;
-        float _a;
-        float _b;
-        float _c;
-        float _d;
-        float _e;
-        float _f;
+        float _zOffset = -20.0f;
+        float _min;
+        float _max;
+        float _z;
+        float _zRamp;
+        float _halfSize;
+        float _fade;
 
         for (int i = 0; i < m_movingItems.Length; i++)
         {
             m_movingItems[i].m_item.transform.position = m_movingItems[i].m_start + _deltaPosition;
-            _f = 0.0f;
+            _fade = 0.0f;
 
             if (phase == MB_TouchPhase.MB_TouchPhaseWay.MB_TouchPhaseWay_Hz)
             {
-                _e = m_itemWidth / 2;
-                _d = m_itemWidth * 0.6f;
-                _a = m_grid[0].m_position.x - _e;
-                _b = m_grid[m_width - 1].m_position.x + _e;
+                _halfSize = m_itemWidth / 2;
+                _zRamp = m_itemWidth * 0.6f;
+                _min = m_grid[0].m_position.x - _halfSize;
+                _max = m_grid[m_width - 1].m_position.x + _halfSize;
 
                 if (m_movingItems[i].m_item.transform.position.x < m_grid[0].m_position.x)
                 {
-                    _f = Mathf.Clamp01((m_grid[0].m_position.x - m_movingItems[i].m_item.transform.position.x) / m_itemWidth);
+                    _fade = Mathf.Clamp01((m_grid[0].m_position.x - m_movingItems[i].m_item.transform.position.x) / m_itemWidth);
                 }
                 else if (m_movingItems[i].m_item.transform.position.x > m_grid[m_width - 1].m_position.x)
                 {
-                    _f = Mathf.Clamp01((m_movingItems[i].m_item.transform.position.x - m_grid[m_width - 1].m_position.x) / m_itemWidth);
+                    _fade = Mathf.Clamp01((m_movingItems[i].m_item.transform.position.x - m_grid[m_width - 1].m_position.x) / m_itemWidth);
                 }
 
-                if (m_movingItems[i].m_item.transform.position.x < _a)
+                if (m_movingItems[i].m_item.transform.position.x < _min)
                 {
-                    _c = m_grid[0].m_position.z + _alpha + m_deltaZ * Mathf.Clamp01((_a - m_movingItems[i].m_item.transform.position.x) / _d);
+                    _z = m_grid[0].m_position.z + _zOffset + m_deltaZ * Mathf.Clamp01((_min - m_movingItems[i].m_item.transform.position.x) / _zRamp);
                 }
-                else if (m_movingItems[i].m_item.transform.position.x >= _b)
+                else if (m_movingItems[i].m_item.transform.position.x >= _max)
                 {
-                    _c = m_grid[m_width - 1].m_position.z + _alpha + m_deltaZ * Mathf.Clamp01((m_movingItems[i].m_item.transform.position.x - _b) / _d);
+                    _z = m_grid[m_width - 1].m_position.z + _zOffset + m_deltaZ * Mathf.Clamp01((m_movingItems[i].m_item.transform.position.x - _max) / _zRamp);
                 }
                 else
                 {
-                    _c = m_grid[0].m_position.z + _alpha;
+                    _z = m_grid[0].m_position.z + _zOffset;
                 }
 
-                m_movingItems[i].m_item.transform.position = new Vector3(m_movingItems[i].m_item.transform.position.x, m_movingItems[i].m_item.transform.position.y, _c);
+                m_movingItems[i].m_item.transform.position = new Vector3(m_movingItems[i].m_item.transform.position.x, m_movingItems[i].m_item.transform.position.y, _z);
             }
             else
             {
-                _e = m_itemHeigh / 2;
-                _d = m_itemHeigh * 0.6f;
-                _a = m_grid[0].m_position.y - _e;
-                _b = m_grid[(m_width * m_heigh) - 1].m_position.y + _e;
+                _halfSize = m_itemHeigh / 2;
+                _zRamp = m_itemHeigh * 0.6f;
+                _min = m_grid[0].m_position.y - _halfSize;
+                _max = m_grid[(m_width * m_heigh) - 1].m_position.y + _halfSize;
 
                 if (m_movingItems[i].m_item.transform.position.y < m_grid[0].m_position.y)
                 {
-                    _f = Mathf.Clamp01((m_grid[0].m_position.y - m_movingItems[i].m_item.transform.position.y) / m_itemHeigh);
+                    _fade = Mathf.Clamp01((m_grid[0].m_position.y - m_movingItems[i].m_item.transform.position.y) / m_itemHeigh);
                 }
                 else if (m_movingItems[i].m_item.transform.position.y > m_grid[(m_width * m_heigh) - 1].m_position.y)
                 {
-                    _f = Mathf.Clamp01((m_movingItems[i].m_item.transform.position.y - m_grid[(m_width * m_heigh) - 1].m_position.y) / m_itemHeigh);
+                    _fade = Mathf.Clamp01((m_movingItems[i].m_item.transform.position.y - m_grid[(m_width * m_heigh) - 1].m_position.y) / m_itemHeigh);
                 }
 
-                if (m_movingItems[i].m_item.transform.position.y < _a)
+                if (m_movingItems[i].m_item.transform.position.y < _min)
                 {
-                    _c = m_grid[0].m_position.z + _alpha + m_deltaZ * Mathf.Clamp01((_a - m_movingItems[i].m_item.transform.position.y) / _d);
+                    _z = m_grid[0].m_position.z + _zOffset + m_deltaZ * Mathf.Clamp01((_min - m_movingItems[i].m_item.transform.position.y) / _zRamp);
                 }
-                else if (m_movingItems[i].m_item.transform.position.y >= _b)
+                else if (m_movingItems[i].m_item.transform.position.y >= _max)
                 {
-                    _c = m_grid[m_heigh - 1].m_position.z + _alpha + m_deltaZ * Mathf.Clamp01((m_movingItems[i].m_item.transform.position.y - _b) / _d);
+                    _z = m_grid[m_heigh - 1].m_position.z + _zOffset + m_deltaZ * Mathf.Clamp01((m_movingItems[i].m_item.transform.position.y - _max) / _zRamp);
                 }
                 else
                 {
-                    _c = m_grid[0].m_position.z + _alpha;
+                    _z = m_grid[0].m_position.z + _zOffset;
                 }
 
-                m_movingItems[i].m_item.transform.position = new Vector3(m_movingItems[i].m_item.transform.position.x, m_movingItems[i].m_item.transform.position.y, _c);
+                m_movingItems[i].m_item.transform.position = new Vector3(m_movingItems[i].m_item.transform.position.x, m_movingItems[i].m_item.transform.position.y, _z);
             }
 
-            m_movingItems[i].m_item.SetAlpha(1 - _f);
+            m_movingItems[i].m_item.SetAlpha(1 - _fade);
         }
     }
 
@@ -1481,10 +1481,10 @@ public partial class MB_Game : MonoBehaviour
 
     public void Items_Check_Sound()
     {
-        bool _booBomb = false;
-        bool _boo = false;
+        bool _bombExplodes = false;
+        bool _operation = false;
         bool _number = false;
-        bool _booKey = false;
+        bool _key = false;
         bool _joker = false;
         bool _bombExploded = false;
 
@@ -1501,11 +1501,11 @@ public partial class MB_Game : MonoBehaviour
                     continue;
 
                 case MB_ItemAction.MB_ItemActionBombExplodes:
-                    _booBomb = true;
+                    _bombExplodes = true;
                     continue;
 
                 case MB_ItemAction.MB_ItemActionJailKey:
-                    _booKey = true;
+                    _key = true;
                     continue;
 
                 case MB_ItemAction.MB_ItemActionJoker:
@@ -1515,18 +1515,18 @@ public partial class MB_Game : MonoBehaviour
                 case MB_ItemAction.MB_ItemActionOperationMinus:
                 case MB_ItemAction.MB_ItemActionOperationPlus:
                 case MB_ItemAction.MB_ItemActionRecheck:
-                    _boo = true;
+                    _operation = true;
                     continue;
 
                 default: continue;
             }
         }
 
-        if (_booBomb == true)
+        if (_bombExplodes == true)
         {
             MB_PersistentData.m_instance.PlaySound(MB_PersistentData.MB_SoundType.MB_SoundType_Game_01);
         }
-        else if (_booKey == true)
+        else if (_key == true)
         {
             MB_PersistentData.m_instance.PlaySound(MB_PersistentData.MB_SoundType.MB_SoundType_Game_02);
         }
@@ -1538,7 +1538,7 @@ public partial class MB_Game : MonoBehaviour
         {
             MB_PersistentData.m_instance.PlaySound(MB_PersistentData.MB_SoundType.MB_SoundType_Game_06);
         }
-        else if (_boo == true)
+        else if (_operation == true)
         {
             MB_PersistentData.m_instance.PlaySound(MB_PersistentData.MB_SoundType.MB_SoundType_Game_03);
         }
@@ -1743,7 +1743,7 @@ public partial class MB_Game : MonoBehaviour
     public void PauseGameOverUpdate(GameObject obj, bool val, bool cancel)
     {
         float _transposeH = -1400f;
-        float _width;
+        float _alpha;
         const float _maxCancel = 0.7f;
         Vector3 _position = obj.transform.position;
 
@@ -1768,8 +1768,8 @@ public partial class MB_Game : MonoBehaviour
             if (cancel == false)
             {
                 Color _c = m_alpha.color;
-                _width = Mathf.Clamp(_c.a + Time.deltaTime * m_accelPause, 0.0f, _maxCancel);
-                m_alpha.color = new Color(m_alpha.color.r, m_alpha.color.g, m_alpha.color.b, _width);
+                _alpha = Mathf.Clamp(_c.a + Time.deltaTime * m_accelPause, 0.0f, _maxCancel);
+                m_alpha.color = new Color(m_alpha.color.r, m_alpha.color.g, m_alpha.color.b, _alpha);
             }
 
             m_pauseScoreText.text = "" + m_score;
@@ -1782,10 +1782,10 @@ public partial class MB_Game : MonoBehaviour
             _position.x += Mathf.Min(-8, (_transposeH - _position.x) * Time.deltaTime * m_accelPause);
 
             Color _c = m_alpha.color;
-            _width = Mathf.Clamp(_c.a - Time.deltaTime * m_accelPause, 0.0f, _maxCancel);
+            _alpha = Mathf.Clamp(_c.a - Time.deltaTime * m_accelPause, 0.0f, _maxCancel);
             if (cancel == false)
             {
-                m_alpha.color = new Color(m_alpha.color.r, m_alpha.color.g, m_alpha.color.b, _width);
+                m_alpha.color = new Color(m_alpha.color.r, m_alpha.color.g, m_alpha.color.b, _alpha);
             }
 
             if (_position.x <= _transposeH)
