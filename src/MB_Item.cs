@@ -37,8 +37,8 @@ public class MB_Item : MonoBehaviour {
 	/// </summary>
 	private GameObject				m_jail;
 
-	private Image					m_jail1;
-	private Image					m_jail2;
+	private Image					m_jailedImage;
+	private Image					m_jailImage;
 
 	public GameObject 				m_xplode;
 	public GameObject 				m_xplode2;
@@ -56,8 +56,8 @@ public class MB_Item : MonoBehaviour {
 
 		m_jail = transform.FindChild("Jail").gameObject;
 
-		m_jail1 = m_jail.transform.FindChild("Jailed").GetComponent<Image>();
-		m_jail2 = m_jail.transform.FindChild("ImageJail").GetComponent<Image>();
+		m_jailedImage = m_jail.transform.FindChild("Jailed").GetComponent<Image>();
+		m_jailImage = m_jail.transform.FindChild("ImageJail").GetComponent<Image>();
 
 		// The Xplode children are optional; a missing one leaves the field null instead of
 		// throwing.
@@ -121,7 +121,7 @@ public class MB_Item : MonoBehaviour {
 		for (int i = 0; i < transform.childCount; ++i) {
 			Image image = transform.GetChild(i).GetComponent<Image>();
 			// Jail images are skipped here and faded below with their own scaled alpha.
-			if (image == m_jail1 || image == m_jail2)
+			if (image == m_jailedImage || image == m_jailImage)
 				continue;
 
 			// A child with an Image gets only its alpha replaced; otherwise a Text child is faded,
@@ -138,10 +138,10 @@ public class MB_Item : MonoBehaviour {
 		// With recur false the jail overlay keeps its alpha; with recur true and alpha 1 the two
 		// jail images get 0.8 and 0.5.
 		if (recur) {
-			if (m_jail1 != null)
-				m_jail1.color = new Color(m_jail1.color.r, m_jail1.color.g, m_jail1.color.b, 0.8f * alpha);
-			if (m_jail2 != null)
-				m_jail2.color = new Color(m_jail2.color.r, m_jail2.color.g, m_jail2.color.b, 0.5f * alpha);
+			if (m_jailedImage != null)
+				m_jailedImage.color = new Color(m_jailedImage.color.r, m_jailedImage.color.g, m_jailedImage.color.b, 0.8f * alpha);
+			if (m_jailImage != null)
+				m_jailImage.color = new Color(m_jailImage.color.r, m_jailImage.color.g, m_jailImage.color.b, 0.5f * alpha);
 		}
 	}
 
@@ -175,15 +175,15 @@ public class MB_Item : MonoBehaviour {
 		if (m_jail == null)
 			m_jail = transform.FindChild("Jail").gameObject;
 
-		if (m_jail1 == null)
-			m_jail1 = m_jail.transform.FindChild("Jailed").GetComponent<Image>();
-		if (m_jail2 == null)
-			m_jail2 = m_jail.transform.FindChild("ImageJail").GetComponent<Image>();
+		if (m_jailedImage == null)
+			m_jailedImage = m_jail.transform.FindChild("Jailed").GetComponent<Image>();
+		if (m_jailImage == null)
+			m_jailImage = m_jail.transform.FindChild("ImageJail").GetComponent<Image>();
 
 
 		if (end) {
 			m_isJailed = val;
-			m_jail1.enabled = m_jail2.enabled = m_isJailed;
+			m_jailedImage.enabled = m_jailImage.enabled = m_isJailed;
 		}
 
 		if (anim) {
